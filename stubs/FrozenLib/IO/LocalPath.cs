@@ -10,7 +10,7 @@ namespace FrozenLib.IO
     {
         private readonly string path;
 
-        public LocalPath(string path)
+        private LocalPath(string path)
         {
             this.path = path;
         }
