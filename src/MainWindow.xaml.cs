@@ -14,7 +14,7 @@ namespace Hayate
             // App and its event handlers exist before InitializeComponent so the window's bindings
             // find a non-null source.
             App = new HayateApp();
-            App.IsRunningChanged += new EventHandler(Ppp_IsRunningChanged);
+            App.IsRunningChanged += new EventHandler(App_IsRunningChanged);
             App.IsModifiedChanged += new EventHandler(App_IsModifiedChanged);
             InitializeComponent();
             Loaded += new RoutedEventHandler(this_Loaded);
@@ -60,7 +60,7 @@ namespace Hayate
         /// <summary>
         /// Fired by HayateApp after Run or Exit changes the running state.
         /// </summary>
-        private void Ppp_IsRunningChanged(object sender, EventArgs e)
+        private void App_IsRunningChanged(object sender, EventArgs e)
         {
             UpdateRunButton();
         }
