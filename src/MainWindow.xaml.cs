@@ -30,7 +30,7 @@ namespace Hayate
             // Labels are set here, not in the constructor, so they reflect the state read when
             // HayateApp was created.
             UpdateRunButton();
-            UpdateModifiedButton();
+            UpdateModifiedTextBlock();
             repeatDelay_TextBox.Focus();
         }
 
@@ -67,7 +67,7 @@ namespace Hayate
 
         private void App_IsModifiedChanged(object sender, EventArgs e)
         {
-            UpdateModifiedButton();
+            UpdateModifiedTextBlock();
         }
 
         private void UpdateRunButton()
@@ -84,7 +84,7 @@ namespace Hayate
             }
         }
 
-        private void UpdateModifiedButton()
+        private void UpdateModifiedTextBlock()
         {
             modified_TextBlock.Text = App.IsModified ? "（変更未保存）" : "";
         }
