@@ -192,8 +192,7 @@ namespace Hayate
         /// </summary>
         private bool GetIsRunning()
         {
-            var exitCode = RunAndWait("--check-running");
-            return exitCode == 1;
+            return RunAndWait("--check-running") == 1;
         }
         /// <summary>
         /// Only .lnk files are opened, and a link counts only if its target resolves to this exe.
@@ -203,8 +202,8 @@ namespace Hayate
             if (value.Extension.ToLower() != ".lnk")
                 return false;
 
-            using (var sf = ShellLink.LoadFrom(value))
-                return sf.ExpandedPath == exe;
+            using (var sl = ShellLink.LoadFrom(value))
+                return sl.ExpandedPath == exe;
         }
 
         /// <summary>
