@@ -14,7 +14,8 @@ namespace HayateHelper
     {
         /// <summary>
         /// --check-running: exit code 1 while an instance started with --run runs, and prints its
-        /// switches. --exit and --run end the running instance; --run then runs until ended.
+        /// switches. --exit and --run end the instance started before them; --run then runs until
+        /// ended.
         /// </summary>
         public static int Main(string[] args)
         {
@@ -26,9 +27,12 @@ namespace HayateHelper
                 return running.Count == 0 ? 0 : 1;
             }
 
-            foreach (var id in FindRunning().Keys)
+            // Only instances started before this one: a slow start must not end its successor.
+            var started = Process.GetCurrentProcess().StartTime;
+            var older = FindRunning().Keys.Where(id => Process.GetProcessById(id).StartTime < started).ToArray();
+            foreach (var id in older)
                 Process.GetProcessById(id).Kill();
-            while (FindRunning().Count != 0)
+            while (FindRunning().Keys.Intersect(older).Any())
                 Thread.Sleep(20);
 
             if (args.Contains("--run"))
